@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace unity_library {
+	public class Class1 {
+
+	}
+}
