@@ -161,7 +161,7 @@ public class DataCollection : MonoBehaviour
         UpdateGUIParameters();
 
         // Create a document file for data logging with following column header names
-        using (StreamWriter sw = File.CreateText(path + @"\" + fileName + ".csv"))
+        using (StreamWriter sw = File.CreateText(Path.Combine(path, fileName + ".csv")))
         {
             sw.WriteLine("Iteration,T-Red Collected,T- Green Collected,T- Yellow Collected,T- Orange Collected,Cur. Lrn Req.,Cur. Teach Resp.,Cur. RandomWalk States,Cur. Target Carry States,Cum. Lrn. Req.,Cum. Teach. Resp.,Direct Learn Cum,Buf Learn Cum.,Cum. Pass Learn,Cum Targets Carried,Cur. Known St. Red,Cur. Known St. Green,Cur. Known St. Yellow,Cur. Known St. Orange,Cur. 0 Cond. Known,Cur. 1 Cond. Known,Cur. 2 Cond. Known,Cur. 3 Cond. Known,Cur. 4 Cond. Known");
         }
@@ -392,7 +392,7 @@ public class DataCollection : MonoBehaviour
     // This function actually writes the collected data to actual file, this function is dependent on Thread module of C# system library. This thread gets aborted when the simulation ends
     void DataWriter()
     {
-        using (StreamWriter sw = File.AppendText(path + @"\" + fileName + ".csv"))
+        using (StreamWriter sw = File.AppendText(Path.Combine(path, fileName + ".csv")))
         {
             while (!trialManagerThis.simStopF)
             {

@@ -141,6 +141,7 @@ public class StateManager : MonoBehaviour {
 		var comsSensorScript = comsSensorObj.GetComponent<SphereCollider>();
 		// adjust the range from played inputs
 		comsSensorScript.radius=comsRange;
+		comsSensorRange=comsRange;
 		memoryDuration = memoryDura;
 		// set up levels of learning for the robot --hard coded based on input interface
 		if (selectedScenario=="NL")

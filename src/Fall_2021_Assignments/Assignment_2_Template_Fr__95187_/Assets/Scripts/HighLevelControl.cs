@@ -78,6 +78,7 @@ public class HighLevelControl : MonoBehaviour
         {
             InitBT(); //assigns the newly compiled BT for the executor
             stateManager._compileBTCompleteF = false;
+            stateManager._compileBTF = false;
         }
         _currentBT.Tick();  //Execute one time from beginning to end and so on forever
     }
