@@ -15,7 +15,7 @@ namespace UnityEngine
     {
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            GameObject source = original as GameObject ?? ((Component)(Object)original).gameObject;
+            GameObject source = original as GameObject;
             var map = new Dictionary<Object, Object>();
             GameObject clone = CloneTree(source, null, map);
             clone.name = source.name + "(Clone)";
