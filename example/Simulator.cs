@@ -135,8 +135,11 @@ public class Simulator
         return robot;
     }
 
-    public IEnumerable<string> Texts() => Labels.Select(l =>
-        l[1] + ": " + ((GameObject)typeof(DataCollection).GetField(l[0]).GetValue(dataCollection)).GetComponent<TextMeshProUGUI>().text);
+    // what DataCollection's text object in the given field shows
+    public string Text(string field) =>
+        ((GameObject)typeof(DataCollection).GetField(field).GetValue(dataCollection)).GetComponent<TextMeshProUGUI>().text;
+
+    public IEnumerable<string> Texts() => Labels.Select(l => l[1] + ": " + Text(l[0]));
 
     static void Main()
     {

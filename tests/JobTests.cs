@@ -1,7 +1,6 @@
 // One test for each job in JOBS.md, through the program's own joining.
 using System.Linq;
 using CleverCrow.Fluid.BTs.Trees;
-using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -95,10 +94,6 @@ public class JobTests
         Assert.Equal("Picked-Treasure-2", treasure.tag);
         Assert.Equal(t.Robots[0].GetComponent<ActionManager>().treasureCarryObj.transform, treasure.transform.parent);
     }
-}
-
-public class JobTests2
-{
     [Fact]
     public void RobotCarriesATreasureToItsZoneAndPlacesIt()
     {
@@ -175,10 +170,9 @@ public class JobTests2
     {
         using var t = new Trial("ri=2 r3=1 targ3=4");
         t.Steps(10);
-        DataCollection dc = t.Scene.dataCollection;
-        string Text(string field) => ((GameObject)typeof(DataCollection).GetField(field).GetValue(dc)).GetComponent<TextMeshProUGUI>().text;
-        Assert.Equal(("10", "2", "4", "2", "1", "No Learning"),
-            (Text("iterTxt"), Text("ignoRobotsTxt"), Text("yellowTargetsPTxt"), Text("kcNoneTxt"), Text("yellowRobotsDTxt"), Text("simModeTxt")));
+        Simulator scene = t.Scene;
+        Assert.Equal(("10", "2", "4", "2", "1", "No Learning"), (scene.Text("iterTxt"), scene.Text("ignoRobotsTxt"),
+            scene.Text("yellowTargetsPTxt"), scene.Text("kcNoneTxt"), scene.Text("yellowRobotsDTxt"), scene.Text("simModeTxt")));
         Assert.StartsWith("Iteration,T-Red Collected,", System.IO.File.ReadAllText(t.Csv));
         Assert.True(t.Until(() => System.IO.File.ReadAllLines(t.Csv).Length > 2));
         Assert.StartsWith("5,0,0,0,0,", System.IO.File.ReadAllLines(t.Csv)[1]);

@@ -66,8 +66,8 @@ public sealed class Trial : IDisposable
     public GameObject Treasure(int kind, float x, float z) =>
         UnityEngine.Object.Instantiate(Scene.treasurePrefabs[kind - 1], new Vector3(x, 0, z), Quaternion.identity);
 
-    // learner (robot 0, knows nothing) beside a Treasure-1 and a teacher (robot 1, type 2, knows it) in range, both
-    // still, with short wait and cool-down; extra robots and settings follow
+    // learner (robot 0, knows nothing) at the origin and a teacher (robot 1, type 2, knows Treasure-1) in range; the
+    // robots stand still, 300 apart, with short wait and cool-down; extra robots and settings follow
     public static Trial Lesson(string scenario, string settings = "", System.Action<Simulator> prefab = null)
     {
         var t = new Trial($"selectedScenario={scenario} ri=1 r1=1 {settings}");
