@@ -144,6 +144,7 @@ public class Simulator
     static void Main()
     {
         Simulator scene = Build();
+        Time.timeScale = 10; // the project's Time setting: 500 physics steps a real second
         Engine.Run();
         foreach (string line in scene.Texts()) Console.WriteLine(line);
         Environment.Exit(0); // as a player does: the scripts' own threads are not waited for

@@ -175,7 +175,11 @@ public class JobTests
             scene.Text("yellowTargetsPTxt"), scene.Text("kcNoneTxt"), scene.Text("yellowRobotsDTxt"), scene.Text("simModeTxt")));
         Assert.StartsWith("Iteration,T-Red Collected,", System.IO.File.ReadAllText(t.Csv));
         Assert.True(t.Until(() => System.IO.File.ReadAllLines(t.Csv).Length > 2));
-        Assert.StartsWith("5,0,0,0,0,", System.IO.File.ReadAllLines(t.Csv)[1]);
+        System.Threading.Thread.Sleep(200); // no steps: the append under way ends
+        string[] lines = System.IO.File.ReadAllText(t.Csv).Split(System.Environment.NewLine);
+        Assert.StartsWith("5,0,0,0,0,", lines[1]);
+        Assert.Equal("", lines[^1]);
+        Assert.All(lines[1..^1], line => Assert.Matches(@"^(\d+,){24}$", line));
     }
 
     [Fact]

@@ -397,7 +397,8 @@ public class DataCollection : MonoBehaviour
             while (!trialManagerThis.simStopF)
             {
                 Thread.Sleep(10000);
-                sw.WriteLine(dataWrite);
+                sw.Write(dataWrite);
+                sw.Flush();
                 dataWrite = "";
             }
         }

@@ -1,7 +1,8 @@
 // Stand-in for FrontEnd.py, the front end that starts a trial: it serves the pipe
 // GameManagerPipe<trial>, starts the simulator with the trial number as its first argument,
 // answers GameManager's handshake with the settings, then passes Pause, UnPause and Quit typed on
-// its standard input to the simulator until the simulator exits.
+// its standard input to the simulator until the simulator exits. A settings file that is missing or
+// lacks a setting is named in one line, and nothing is started.
 // Use: FrontEnd <trial> <settings file> <simulator command> [its arguments]
 using System;
 using System.Collections.Generic;
@@ -38,7 +39,7 @@ public class FrontEnd
         writer = new StreamWriter(pipe) { AutoFlush = true };
         var said = new List<string> { reader.ReadLine() };
         foreach (string name in Names)
-            writer.WriteLine(settings.TryGetValue(name, out string value) ? value : throw new ArgumentException("no setting " + name));
+            writer.WriteLine(settings[name]);
         said.Add(reader.ReadLine());
         said.Add(reader.ReadLine());
         return said;
@@ -55,11 +56,23 @@ public class FrontEnd
             Console.Error.WriteLine("use: FrontEnd <trial> <settings file> <simulator command> [its arguments]");
             return 2;
         }
+        if (!File.Exists(args[1]))
+        {
+            Console.Error.WriteLine("no settings file " + args[1]);
+            return 2;
+        }
+        Dictionary<string, string> settings = ReadSettings(args[1]);
+        string missing = Names.FirstOrDefault(name => !settings.ContainsKey(name));
+        if (missing != null)
+        {
+            Console.Error.WriteLine($"no setting {missing} in {args[1]}");
+            return 2;
+        }
         var frontEnd = new FrontEnd(args[0]);
         var start = new ProcessStartInfo(args[2]);
         foreach (string arg in args.Skip(3).Append(args[0])) start.ArgumentList.Add(arg);
         Process simulator = Process.Start(start);
-        foreach (string message in frontEnd.Handshake(ReadSettings(args[1]))) Console.WriteLine("simulator: " + message);
+        foreach (string message in frontEnd.Handshake(settings)) Console.WriteLine("simulator: " + message);
         new Thread(() =>
         {
             for (string line; (line = Console.ReadLine()) != null;)
