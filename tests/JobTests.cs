@@ -15,6 +15,10 @@ public class JobTests
         foreach (string name in FrontEnd.Names)
             Assert.Equal(t.Settings[name], typeof(GameManager).GetField(name).GetValue(gm));
         Assert.Equal(new[] { true, false, false, true }, new[] { gm.redZone, gm.greenZone, gm.yellowZone, gm.blueZone });
+        // a second GameManager leaves the link to the first
+        var second = System.Threading.Tasks.Task.Run(() => Object.Instantiate(gm.gameObject, Vector3.zero, Quaternion.identity));
+        Assert.True(second.Wait(5000));
+        Assert.Same(gm, GameManager.instance);
     }
 
     [Fact]
@@ -58,6 +62,7 @@ public class JobTests
         Assert.False(Engine.Quitting);
         Assert.True(t.Until(() => Engine.Quitting));
         Assert.True(t.Scene.trialManager.timeElapsed >= 0.5);
+        Assert.StartsWith(t.Scene.dataCollection.iterationNumber / 5 * 5 + ",", System.IO.File.ReadAllLines(t.Csv)[^1]); // no row lost at the end
     }
 
     [Fact]
@@ -169,17 +174,20 @@ public class JobTests
     public void DataCollectionShowsCountersAndWritesTheCsv()
     {
         using var t = new Trial("ri=2 r3=1 targ3=4");
+        t.Scene.gameManager.commandArgs = new[] { "Example.dll" }; // started with no argument
         t.Steps(10);
         Simulator scene = t.Scene;
-        Assert.Equal(("10", "2", "4", "2", "1", "No Learning"), (scene.Text("iterTxt"), scene.Text("ignoRobotsTxt"),
-            scene.Text("yellowTargetsPTxt"), scene.Text("kcNoneTxt"), scene.Text("yellowRobotsDTxt"), scene.Text("simModeTxt")));
+        Assert.Equal(("10", "2", "4", "2", "1", "No Learning", "No cmd args"), (scene.Text("iterTxt"), scene.Text("ignoRobotsTxt"),
+            scene.Text("yellowTargetsPTxt"), scene.Text("kcNoneTxt"), scene.Text("yellowRobotsDTxt"), scene.Text("simModeTxt"), scene.Text("cmdArgsTxt")));
         Assert.StartsWith("Iteration,T-Red Collected,", System.IO.File.ReadAllText(t.Csv));
         Assert.True(t.Until(() => System.IO.File.ReadAllLines(t.Csv).Length > 2));
-        System.Threading.Thread.Sleep(200); // no steps: the append under way ends
+        t.Scene.trialManager.simStopF = true; // the stop writes every row gathered since the last append
+        t.Steps();
         string[] lines = System.IO.File.ReadAllText(t.Csv).Split(System.Environment.NewLine);
         Assert.StartsWith("5,0,0,0,0,", lines[1]);
         Assert.Equal("", lines[^1]);
         Assert.All(lines[1..^1], line => Assert.Matches(@"^(\d+,){24}$", line));
+        Assert.Equal(Enumerable.Range(1, scene.dataCollection.iterationNumber / 5).Select(i => i * 5 + ""), lines[1..^1].Select(l => l.Split(',')[0]));
     }
 
     [Fact]

@@ -69,16 +69,34 @@ public class RuleTests
         Assert.Equal(0, listener.queryCounter);
     }
 
+    // robots run LearnBT, the second learner version, in place of RegLearnBT and PassLearnBT
+    static void SecondLearner(Simulator scene)
+    {
+        Object.Destroy(scene.robotPrefab.GetComponent<RegLearnBT>());
+        Object.Destroy(scene.robotPrefab.GetComponent<PassLearnBT>());
+        LearnBT learn = scene.robotPrefab.AddComponent<LearnBT>();
+        learn.stateManager_Obj = learn.messageManager_Obj = scene.robotPrefab;
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void PassiveLearnerBuildsEveryLessonOverheardInOneStep(bool secondVersion)
+    {
+        using var t = Trial.Lesson("PL", prefab: secondVersion ? SecondLearner : null);
+        MessageManager buffer = t.Robots[0].GetComponent<MessageManager>();
+        foreach (int kind in new[] { 3, 4 })
+            buffer.MessageHandler($"tsrObject.tag==\"Treasure-{kind}\"", $"<sq><c>(tsrObject.tag==\"Treasure-{kind}\")<a>(PickTreasure)<a>(AssignCP{kind})<e>");
+        Assert.True(t.Until(() => buffer.messageList.Count == 0));
+        t.Steps(2);
+        string tree = t.Robots[0].GetComponent<CurrentBT>().stringBT;
+        Assert.True(tree.Contains("AssignCP3") && tree.Contains("AssignCP4"), tree);
+    }
+
     [Fact]
     public void SecondLearnerVersionLearnsOneLesson()
     {
-        using var t = Trial.Lesson("RL", prefab: scene =>
-        {
-            Object.Destroy(scene.robotPrefab.GetComponent<RegLearnBT>());
-            Object.Destroy(scene.robotPrefab.GetComponent<PassLearnBT>());
-            LearnBT learn = scene.robotPrefab.AddComponent<LearnBT>();
-            learn.stateManager_Obj = learn.messageManager_Obj = scene.robotPrefab;
-        });
+        using var t = Trial.Lesson("RL", prefab: SecondLearner);
         StateManager learner = t.State(0);
         t.Treasure(1, 50, 0);
         Assert.True(t.Until(() => learner.directLearntCount == 1));

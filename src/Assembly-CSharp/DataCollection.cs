@@ -6,7 +6,7 @@ using System.Threading;
 using System;
 
 // This is main collector class. This class quickly collects all robot references at start and starts different threads for collecting and writing data. 
-// It also handles GUI update function and end of simulation. At end of the simulation each data collection thread is aborted and file is closed properly. 
+// It also handles GUI update function and end of simulation. At end of the simulation each data collection thread is stopped, the rows it has not written are appended and file is closed properly. 
 // Note : c before parameter name means 'collected'
 public class DataCollection : MonoBehaviour
 {
@@ -124,6 +124,7 @@ public class DataCollection : MonoBehaviour
     public string cmdArgsStr = "";
 
     private Thread dataWriteThread;
+    private readonly object dataWriteLock = new object();
 
 
     // Start is called before the first frame update
@@ -148,7 +149,7 @@ public class DataCollection : MonoBehaviour
             cmdArgsStr += a + "\n ";
         }
         
-        if (cmdArgsCopy.Length > 0)
+        if (cmdArgsCopy.Length > 1)
         {   
             cmdArgsTxt.GetComponent<TextMeshProUGUI>().text = cmdArgsCopy[1];
         }
@@ -191,9 +192,12 @@ public class DataCollection : MonoBehaviour
             FileDataPrepare();
         }
 
-        if (trialManagerThis.simStopF)
+        if (trialManagerThis.simStopF || trialManagerThis.gameManagerThis.appQuitF)
         {
-            dataWriteThread.Abort();
+            dataWriteThread.Interrupt();
+            dataWriteThread.Join();
+            File.AppendAllText(Path.Combine(path, fileName + ".csv"), dataWrite);
+            dataWrite = "";
             Time.timeScale = 0;
         }
     }
@@ -286,10 +290,13 @@ public class DataCollection : MonoBehaviour
     void FileDataPrepare()
     {
         //prepare a string to write in the file
-        dataWrite = dataWrite + iterationNumber + "," +cP1Data + "," + cP2Data + "," + cP3Data + "," + cP4Data + "," + learnRequestsCntCur + "," + teachingResponseCntCur + "," + randomStateCntCur + "," + targetCarryStateCntCur+ ","
-        + learnRequestsCntCum + "," + teachingResponseCntCum + ","+ directLearnCum + "," + bufferLearnCum + "," + passiveLearnCum + "," + targetsCarriedCum + ","
-        + knownCondRedCnt + "," + knownCondGreenCnt + "," + knownCondYellowCnt + "," + knownCondBlueCnt + "," + knownCond0TypeCnt + "," + knownCond1TypeCnt + ","
-        + knownCond2TypeCnt + "," + knownCond3TypeCnt + "," + knownCond4TypeCnt + "," + Environment.NewLine ;
+        lock (dataWriteLock)
+        {
+            dataWrite = dataWrite + iterationNumber + "," +cP1Data + "," + cP2Data + "," + cP3Data + "," + cP4Data + "," + learnRequestsCntCur + "," + teachingResponseCntCur + "," + randomStateCntCur + "," + targetCarryStateCntCur+ ","
+            + learnRequestsCntCum + "," + teachingResponseCntCum + ","+ directLearnCum + "," + bufferLearnCum + "," + passiveLearnCum + "," + targetsCarriedCum + ","
+            + knownCondRedCnt + "," + knownCondGreenCnt + "," + knownCondYellowCnt + "," + knownCondBlueCnt + "," + knownCond0TypeCnt + "," + knownCond1TypeCnt + ","
+            + knownCond2TypeCnt + "," + knownCond3TypeCnt + "," + knownCond4TypeCnt + "," + Environment.NewLine ;
+        }
     }
 
     void TargetCount()
@@ -389,17 +396,27 @@ public class DataCollection : MonoBehaviour
         }
     }
 
-    // This function actually writes the collected data to actual file, this function is dependent on Thread module of C# system library. This thread gets aborted when the simulation ends
+    // This function actually writes the collected data to actual file, this function is dependent on Thread module of C# system library. This thread gets interrupted when the simulation ends
     void DataWriter()
     {
         using (StreamWriter sw = File.AppendText(Path.Combine(path, fileName + ".csv")))
         {
             while (!trialManagerThis.simStopF)
             {
-                Thread.Sleep(10000);
-                sw.Write(dataWrite);
-                sw.Flush();
-                dataWrite = "";
+                try
+                {
+                    Thread.Sleep(10000);
+                    lock (dataWriteLock)
+                    {
+                        sw.Write(dataWrite);
+                        sw.Flush();
+                        dataWrite = "";
+                    }
+                }
+                catch (ThreadInterruptedException)
+                {
+                    break;
+                }
             }
         }
     }

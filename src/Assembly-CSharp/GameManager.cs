@@ -47,6 +47,10 @@ public class GameManager : MonoBehaviour
         commandArgs = Environment.GetCommandLineArgs();
 
         MakeSingleton();
+        if (instance != this)
+        {
+            return; //this copy is destroyed, the first instance keeps the link to the server
+        }
 
         trialThis = commandArgs[1];
         

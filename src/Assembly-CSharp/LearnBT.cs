@@ -70,6 +70,7 @@ public class LearnBT : MonoBehaviour
                         if (!stateManagerThis.KnownConditions.Contains(key))  //filtring loop to exclude already known conditions
                         {
                             CheckBufferMessages(key);
+                            break; // one message a step: CurrentBT builds the tree from the one learntString
                         }
                     }
                 }

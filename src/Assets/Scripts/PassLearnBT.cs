@@ -67,6 +67,7 @@ public class PassLearnBT : MonoBehaviour
                     if (!stateManagerThis.KnownConditions.Contains(i))
                     {
                         CheckBufferMessages(i, 2);
+                        break; // one message a step: CurrentBT builds the tree from the one learntString
                     }
                     else
                     {
