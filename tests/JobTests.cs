@@ -7,7 +7,7 @@ using Xunit;
 public class JobTests
 {
     [Fact]
-    public void FrontEndLinkReadsTheSettingsInOrderAndMapsTheZones()
+    public async System.Threading.Tasks.Task FrontEndLinkReadsTheSettingsInOrderAndMapsTheZones()
     {
         using var t = new Trial("zones=RO memoryDuration=12.5");
         Assert.Equal(new[] { "SimReady", "ConfigComplete", "PauseThreadReady" }, t.Said);
@@ -17,7 +17,7 @@ public class JobTests
         Assert.Equal(new[] { true, false, false, true }, new[] { gm.redZone, gm.greenZone, gm.yellowZone, gm.blueZone });
         // a second GameManager leaves the link to the first
         var second = System.Threading.Tasks.Task.Run(() => Object.Instantiate(gm.gameObject, Vector3.zero, Quaternion.identity));
-        Assert.True(second.Wait(5000));
+        Assert.Same(second, await System.Threading.Tasks.Task.WhenAny(second, System.Threading.Tasks.Task.Delay(5000)));
         Assert.Same(gm, GameManager.instance);
     }
 
