@@ -1,5 +1,6 @@
-// One test for each job in JOBS.md, through the program's own joining.
+// One test for each thing the program does, through the program's own joining.
 using System.Linq;
+using System.Threading.Tasks;
 using CleverCrow.Fluid.BTs.Trees;
 using UnityEngine;
 using Xunit;
@@ -7,7 +8,7 @@ using Xunit;
 public class JobTests
 {
     [Fact]
-    public async System.Threading.Tasks.Task FrontEndLinkReadsTheSettingsInOrderAndMapsTheZones()
+    public async Task FrontEndLinkReadsTheSettingsInOrderAndMapsTheZones()
     {
         using var t = new Trial("zones=RO memoryDuration=12.5");
         Assert.Equal(new[] { "SimReady", "ConfigComplete", "PauseThreadReady" }, t.Said);
@@ -16,8 +17,8 @@ public class JobTests
             Assert.Equal(t.Settings[name], typeof(GameManager).GetField(name).GetValue(gm));
         Assert.Equal(new[] { true, false, false, true }, new[] { gm.redZone, gm.greenZone, gm.yellowZone, gm.blueZone });
         // a second GameManager leaves the link to the first
-        var second = System.Threading.Tasks.Task.Run(() => Object.Instantiate(gm.gameObject, Vector3.zero, Quaternion.identity));
-        Assert.Same(second, await System.Threading.Tasks.Task.WhenAny(second, System.Threading.Tasks.Task.Delay(5000)));
+        var second = Task.Run(() => Object.Instantiate(gm.gameObject, Vector3.zero, Quaternion.identity));
+        Assert.Same(second, await Task.WhenAny(second, Task.Delay(5000)));
         Assert.Same(gm, GameManager.instance);
     }
 

@@ -117,14 +117,14 @@ public bool simStopF;
 			robotType=0;
 			robotMode = scenarioSelected;
 			for (int i = 1; i <=int.Parse(gameManagerThis.ri); i++) {
-				GameObject newRobot = (GameObject)Instantiate(robotObj, new Vector3(Random.Range(-2000.0f, 2000.0f), 0.0f, Random.Range(-2000.0f, 2000.0f)), Quaternion.identity);
+				GameObject newRobot = Instantiate(robotObj, new Vector3(Random.Range(-2000.0f, 2000.0f), 0.0f, Random.Range(-2000.0f, 2000.0f)), Quaternion.identity);
 				dataCollectorThis.robotList.Add(newRobot);
 			} 
 
 			// Robot_Large_Mini
 			robotType = 1;
 			for (int i = 1; i <=int.Parse(gameManagerThis.rm); i++) {
-				GameObject newRobot = (GameObject)Instantiate(robotObj, new Vector3(Random.Range(-2000.0f, 2000.0f), 0.0f, Random.Range(-2000.0f, 2000.0f)), Quaternion.identity);
+				GameObject newRobot = Instantiate(robotObj, new Vector3(Random.Range(-2000.0f, 2000.0f), 0.0f, Random.Range(-2000.0f, 2000.0f)), Quaternion.identity);
 				dataCollectorThis.robotList.Add(newRobot);
 			} 
 
@@ -132,7 +132,7 @@ public bool simStopF;
 
 			robotType = 2;
 			for (int i = 1; i <=int.Parse(gameManagerThis.r1); i++) {
-				GameObject newRobot = (GameObject)Instantiate(robotObj, new Vector3(Random.Range(-2000.0f, 2000.0f), 0.0f, Random.Range(-2000.0f, 2000.0f)), Quaternion.identity);
+				GameObject newRobot = Instantiate(robotObj, new Vector3(Random.Range(-2000.0f, 2000.0f), 0.0f, Random.Range(-2000.0f, 2000.0f)), Quaternion.identity);
 				dataCollectorThis.robotList.Add(newRobot);
 			}
 
@@ -140,21 +140,21 @@ public bool simStopF;
 
 			robotType = 3;
 			for (int i = 1; i <= int.Parse(gameManagerThis.r2); i++) {
-				GameObject newRobot = (GameObject)Instantiate(robotObj, new Vector3(Random.Range(-2000.0f, 2000.0f), 0.0f, Random.Range(-2000.0f, 2000.0f)), Quaternion.identity);
+				GameObject newRobot = Instantiate(robotObj, new Vector3(Random.Range(-2000.0f, 2000.0f), 0.0f, Random.Range(-2000.0f, 2000.0f)), Quaternion.identity);
 				dataCollectorThis.robotList.Add(newRobot);
 			} 
 
 			// Robot_r3
 			robotType = 4;
 			for (int i = 1; i <= int.Parse(gameManagerThis.r3); i++) {
-				GameObject newRobot = (GameObject)Instantiate(robotObj, new Vector3(Random.Range(-2000.0f, 2000.0f), 0.0f, Random.Range(-2000.0f, 2000.0f)), Quaternion.identity);
+				GameObject newRobot = Instantiate(robotObj, new Vector3(Random.Range(-2000.0f, 2000.0f), 0.0f, Random.Range(-2000.0f, 2000.0f)), Quaternion.identity);
 				dataCollectorThis.robotList.Add(newRobot);
 			} 
 
 			// Robot_r4
 			robotType = 5;
 			for (int i = 1; i <= int.Parse(gameManagerThis.r4); i++) {
-				GameObject newRobot = (GameObject)Instantiate(robotObj, new Vector3(Random.Range(-2000.0f, 2000.0f), 0.0f, Random.Range(-2000.0f, 2000.0f)), Quaternion.identity);
+				GameObject newRobot = Instantiate(robotObj, new Vector3(Random.Range(-2000.0f, 2000.0f), 0.0f, Random.Range(-2000.0f, 2000.0f)), Quaternion.identity);
 				dataCollectorThis.robotList.Add(newRobot);
 			} 
 	}

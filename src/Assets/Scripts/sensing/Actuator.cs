@@ -22,7 +22,7 @@ public class Actuator : MonoBehaviour {
 	
 	void FixedUpdate () {
 
-        Velocity_mag = (float)_currentState.MaxVelocity;
+        Velocity_mag = _currentState.MaxVelocity;
 
         Velocity_adj = Vector3.Normalize(Velocity_re) * Velocity_mag;
 
